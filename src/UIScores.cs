@@ -314,7 +314,7 @@ public class UIScores : MonoBehaviour
                     words = lines[i].Split(" "[0]);
                     numberlist += "\n\n" + words[0];
                     playerlist += "\n\n" + lines[i].Substring(words[0].Length, lines[i].Length - words[words.Length - 1].Length - words[0].Length);
-                    playerlist = playerlist.Substring(0, playerlist.Length - words[0].Length);
+                    playerlist = playerlist.Substring(0, playerlist.Length - 1);
                     scoreList += "\n\n" + String.Format("{0:n0}", int.Parse(words[words.Length - 1]));
                 }
                 numberlist = numberlist.Substring(1);
