@@ -72,12 +72,12 @@ public static class Commands
             case "mouse": HostInput.SetMouseButton(MouseButton(head), Down(last)); Host.Frame(); break;
             case "axis": Need(head); HostInput.SetAxis(head, F(last)); Host.Frame(); break;
             case "click": Host.Click(Find(rest)); Host.Frame(); break;
-            case "press": Press(Find(rest)); Host.Frame(); break;
-            case "toggle": Get<Toggle>(Find(head)).isOn = last == "on" ? true : last == "off" ? false : throw new FormatException(); Host.Frame(); break;
-            case "slider": Get<Slider>(Find(head)).value = F(last); Host.Frame(); break;
+            case "press": UI(() => Press(Find(rest))); break;
+            case "toggle": bool on = Flag(last, "on", "off"); UI(() => { var t = Get<Toggle>(Find(head)); return () => t.isOn = on; }); break;
+            case "slider": float value = F(last); UI(() => { var s = Get<Slider>(Find(head)); return () => s.value = value; }); break;
             case "type":
-                var m = Regex.Match(line, "^\\s*\\S+\\s+(\"[^\"]*\"|\\S+) ?(.*)$");
-                Get<InputField>(Find(a[0])).text = m.Groups[2].Value; Host.Frame(); break;
+                string text = Regex.Match(line, "^\\s*\\S+\\s+(\"[^\"]*\"|\\S+) ?(.*)$").Groups[2].Value;
+                UI(() => { var f = Get<InputField>(Find(a[0])); return () => f.text = text; }); break;
             case "touch": TouchCmd(a[0], a.Skip(1).Select(F).ToArray()); break;
             case "joystick": HostInput.SetJoystickNames(a.ToArray()); InputManager.SetPad(); Host.Frame();
                 Say("[pad] " + (InputManager.padSet ? InputManager.gamePadName : "none")); break;
@@ -101,7 +101,8 @@ public static class Commands
     static string Inv(FormattableString s) => FormattableString.Invariant(s);
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
     static void Need(string s) { if (s == "") throw new FormatException(); }
-    static bool Down(string s) => s == "down" ? true : s == "up" ? false : throw new FormatException();
+    static bool Down(string s) => Flag(s, "down", "up");
+    static bool Flag(string s, string yes, string no) => s == yes ? true : s == no ? false : throw new FormatException();
     static int MouseButton(string s) => s switch { "left" => 0, "right" => 1, "middle" => 2, _ => int.Parse(s) };
 
     static GameObject Find(string name)
@@ -119,14 +120,14 @@ public static class Commands
         return c;
     }
 
-    static void Press(GameObject go)
+    static Action Press(GameObject go)
     {
-        if (!go.activeInHierarchy) { Say("[!] " + go.name + " is not shown"); return; }
         var b = go.GetComponent<Button>();
         var t = go.GetComponent<Toggle>();
-        if (b != null) { if (b.interactable) b.onClick.Invoke(); else Say("[!] " + go.name + " is disabled"); }
-        else if (t != null) { if (t.interactable) t.isOn = !t.isOn; else Say("[!] " + go.name + " is disabled"); }
-        else Say("[!] " + go.name + " is not a button or toggle");
+        if (b == null && t == null) throw new ArgumentException(go.name + " is not a button or toggle");
+        if (!go.activeInHierarchy) throw new ArgumentException(go.name + " is not shown");
+        if (!(b != null ? b.interactable : t.interactable)) throw new ArgumentException(go.name + " is disabled");
+        return b != null ? b.onClick.Invoke : () => t.isOn = !t.isOn;
     }
 
     // --- touches: each step is one frame ---
@@ -191,6 +192,18 @@ public static class Commands
         Say("[pad] " + (parts.Count == 0 ? "idle" : string.Join(", ", parts)));
     }
 
+    // A UI event comes within a frame, after the Starts of objects just made; a handler's exception
+    // is logged, as Unity's event system does. Two frames follow, so a scene it loads has started.
+    static void UI(Func<Action> target)
+    {
+        Host.Frame();
+        var action = target();
+        try { action(); }
+        catch (Exception e) { Host.Log("[exception] " + e); }
+        Host.Frame();
+        Host.Frame();
+    }
+
     static T Try<T>(Func<T> f) { try { return f(); } catch (Exception) { return default; } }
 
     // --- what the screen shows ---
@@ -216,7 +229,9 @@ public static class Commands
     {
         var p = new List<string>();
         var text = go.GetComponent<Text>();
-        if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) p.Add("\"" + text.text.Replace("\r", "").Replace("\n", "\\n") + "\"");
+        if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+            p.Add("\"" + text.text.Replace("\r", "").Replace("\n", "\\n") + "\"" + (text.alignment.ToString().EndsWith("Right") ? " right-aligned" : "")
+                + (text.color == Color.black ? " black" : ""));
         var toggle = go.GetComponent<Toggle>();
         if (toggle != null) p.Add("toggle " + (toggle.isOn ? "on" : "off"));
         var button = go.GetComponent<Button>();
@@ -237,7 +252,8 @@ public static class Commands
         var light = go.GetComponent<Light>();
         if (light != null && light.enabled) p.Add(Inv($"light {light.intensity:0.00} shadows {light.shadows}"));
         var audio = go.GetComponent<AudioSource>();
-        if (audio != null && audio.clip != null && audio.isPlaying) p.Add(Inv($"playing {audio.clip.name} volume {audio.volume:0.##}"));
+        if (audio != null && audio.clip != null && audio.isPlaying)
+            p.Add(Inv($"playing {(string.IsNullOrEmpty(audio.clip.name) ? "(unnamed clip)" : audio.clip.name)} volume {audio.volume:0.##}"));
         return p.Count == 0 ? null : string.Join(", ", p);
     }
 

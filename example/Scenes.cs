@@ -14,8 +14,7 @@ public static class Scenes
 {
     public static AppStore Store;
 
-    static readonly string[] Languages = { "English", "French", "German", "Italian", "Portuguese", "Spanish",
-        "Russian", "Japanese", "Chinese", "Korean", "Arabic", "Hindi" };
+    static readonly string[] Languages = LanguageManager.langNames;
 
     public static void Register()
     {
@@ -30,8 +29,8 @@ public static class Scenes
     static void Splash()
     {
         var target = Go("CameraTarget");
-        var logo = Go("QuabetixLogo"); logo.transform.position = new Vector3(0, 1.48f, 0);
-        var quabetix = Mesh("Quabetix", logo, logo.transform.position);
+        var logo = Go("StudioLogo"); logo.transform.position = new Vector3(0, 1.48f, 0);
+        var quabetix = Mesh("StudioName", logo, logo.transform.position);
         var cubes = Go("Cubes", logo);
         var games = Go("Games", logo);
         for (int i = 1; i <= 4; i++) Mesh("Cube" + i, cubes, new Vector3(-0.3f + 0.2f * i, 1.58f, 0)).AddComponent<Rigidbody>().isKinematic = true;
@@ -182,7 +181,7 @@ public static class Scenes
     {
         var canvas = Go("AboutCanvas");
         var a = Go("AboutUI").AddComponent<UIAbout>();
-        a.textTitle = Txt(canvas, "AboutTitle", "MahJong");
+        a.textTitle = Txt(canvas, "AboutTitle");
         a.textAppVersion = Txt(canvas, "AppVersion");
         a.textKoinsOrExpiration = Txt(canvas, "TokensOrExpiration");
         a.panelLogo = Go("LogoPanel", canvas);
@@ -226,7 +225,7 @@ public static class Scenes
         info.infoButton = Btn(store, "StoreInfoButton", "?", info.ShowHideMe).gameObject;
         Btn(store, "StoreInternetButton", "!", info.ShowInternetMsg);
         info.infoMsg = Txt(info.gameObject, "StoreInfoText", "Purchases are made through the store.").gameObject;
-        info.internetMsg = Go("StoreInternetMsg", info.gameObject);
+        info.internetMsg = Go("StoreInternetMsg", info.gameObject, false);
         info.internetText = Txt(info.internetMsg, "StoreInternetText");
         Btn(info.gameObject, "StoreInfoClose", "OK", info.ShowHideMe);
 

@@ -2,7 +2,7 @@
 # Starts the server stand-in on loopback, points the game at it and runs the start (options pass through).
 set -e
 cd "$(dirname "$0")/.."
-dotnet build Game.sln --nologo -v q >&2
+dotnet build Game.slnx --nologo -v q >&2
 port=${PORT:-8642}
 dotnet stubs/server/bin/Debug/net10.0/Server.dll --port "$port" >/dev/null &
 server=$!

@@ -13,9 +13,14 @@ public class LanguageManager : MonoBehaviour
 
     static Dictionary<string, string> texts = new Dictionary<string, string>();
 
+    // Texts from the first frame on, in the language known so far.
     void Awake()
     {
         allDone = false;
+        if (texts.Count == 0)
+        {
+            Load();
+        }
     }
 
     // First Update: every Start has run, so PlayIntroSound has set UISettings.defaultLanguage.
@@ -23,10 +28,15 @@ public class LanguageManager : MonoBehaviour
     {
         if (!allDone)
         {
-            IEnumerator load = LoadLanguage(UISettings.defaultLanguage);
-            while (load.MoveNext()) { }
+            Load();
             allDone = true;
         }
+    }
+
+    static void Load()
+    {
+        IEnumerator load = LoadLanguage(UISettings.defaultLanguage);
+        while (load.MoveNext()) { }
     }
 
     // Text in the loaded language, or the key itself where it has none.

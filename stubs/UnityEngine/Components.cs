@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: audio, light, renderer, physics, particle and asset types; they keep
-// what is set on them, nothing is drawn, heard or simulated.
+// Stand-in for the Unity engine: audio, light, renderer, physics, particle and asset types that keep what is set on them.
 namespace UnityEngine
 {
     public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }

@@ -39,6 +39,8 @@ namespace UnityEngine
                 Log("[error] Scene '" + name + "' couldn't be loaded because it has not been registered");
                 return;
             }
+            // Scripts keep files under MyDocuments, which .NET (unlike Unity's runtime) leaves empty without ~/Documents.
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? "", "Documents"));
             foreach (var go in objects.ToArray())
                 if (!go.transform.root.gameObject.keepOnLoad) Kill(go);
             Sweep();

@@ -147,24 +147,23 @@ namespace UnityEngine.Networking
         internal override void Receive(byte[] bytes, bool success)
         {
             base.Receive(bytes, success);
-            audioClip = new AudioClip { length = WavLength(bytes), loadState = success ? AudioDataLoadState.Loaded : AudioDataLoadState.Failed };
+            audioClip = new AudioClip { length = Mp3Length(bytes), loadState = success ? AudioDataLoadState.Loaded : AudioDataLoadState.Failed };
         }
 
         public static AudioClip GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerAudioClip)?.audioClip;
 
-        // Seconds of a RIFF/WAVE file from its header (data chunk size / byte rate); 0 for anything else.
-        static float WavLength(byte[] d)
+        // Seconds of a constant-bitrate MP3 from its first layer III frame header (bytes * 8 / bitrate); 0 for anything else.
+        static float Mp3Length(byte[] d)
         {
-            if (d.Length < 12 || Encoding.ASCII.GetString(d, 0, 4) != "RIFF" || Encoding.ASCII.GetString(d, 8, 4) != "WAVE") return 0f;
-            int byteRate = 0;
-            for (long p = 12; p + 8 <= d.Length;)
-            {
-                string id = Encoding.ASCII.GetString(d, (int)p, 4);
-                uint size = BitConverter.ToUInt32(d, (int)p + 4);
-                if (id == "fmt " && p + 20 <= d.Length) byteRate = BitConverter.ToInt32(d, (int)p + 16);
-                else if (id == "data") return byteRate > 0 ? (size == uint.MaxValue ? d.Length - p - 8 : size) / (float)byteRate : 0f;
-                p += 8 + size + (size & 1);
-            }
+            for (int i = 0; i + 2 < d.Length; i++)
+                if (d[i] == 0xFF && (d[i + 1] & 0xE6) == 0xE2)
+                {
+                    int[] kbps = (d[i + 1] & 0x08) != 0
+                        ? new[] { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320, 0 }
+                        : new[] { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160, 0 };
+                    int rate = kbps[d[i + 2] >> 4];
+                    return rate == 0 ? 0f : d.Length * 8f / (rate * 1000f);
+                }
             return 0f;
         }
     }

@@ -52,6 +52,7 @@ namespace UnityEngine.UI
         ToggleGroup m_Group;
 
         // Setting fires onValueChanged only on a change; switching on turns the group's others off.
+        // As in Unity, the last toggle on in a group without allowSwitchOff stays on and fires true again.
         public bool isOn
         {
             get => m_IsOn;
@@ -59,8 +60,12 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                if (value && m_Group != null) m_Group.NotifyToggleOn(this);
-                onValueChanged.Invoke(value);
+                if (m_Group != null && (m_IsOn || (!m_Group.allowSwitchOff && !m_Group.toggles.Exists(t => t != null && t.m_IsOn))))
+                {
+                    m_IsOn = true;
+                    m_Group.NotifyToggleOn(this);
+                }
+                onValueChanged.Invoke(m_IsOn);
             }
         }
 
@@ -81,6 +86,7 @@ namespace UnityEngine.UI
     public class ToggleGroup : Behaviour
     {
         internal List<Toggle> toggles = new List<Toggle>();
+        public bool allowSwitchOff;
 
         internal void NotifyToggleOn(Toggle on)
         {
