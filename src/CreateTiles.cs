@@ -150,6 +150,7 @@ public class CreateTiles : MonoBehaviour {
 			UIAbout.coincharged = false;
 			movescounter = 0;
 			undoMove = 0;
+			doUndo = 0;
 			checkgame = false;
 			maxfloors = 12;
 			tilerange = 3;
@@ -1141,7 +1142,7 @@ public class CreateTiles : MonoBehaviour {
 	public virtual void calculateScore(){
 		Debug.Log ("TilesToScore "+UISettings.tilesToScore.ToString());
 		//tiles/seg*10000*(1+tiles/800)
-		UISettings.score= (int)System.Math.Round((float)(UISettings.tilesToScore / UINavigation.timer * 10000f * (1+UISettings.tilesToScore/800)),0);
+		UISettings.score= (int)System.Math.Round((float)(UISettings.tilesToScore / UINavigation.timer * 10000f * (1+UISettings.tilesToScore/800f)),0);
 		Debug.Log ("UINavigation.timer " +UINavigation.timer.ToString());
 		Debug.Log ("UISettings.score " +UISettings.score.ToString());
 	}

@@ -41,6 +41,9 @@ public abstract class Session : IDisposable
         IAPCheckout.iapReady = false;
         ToggleProcessors.paypalProcessor = false;
         UISettings.defaultLanguage = 0;
+        PlayIntroSound.mobile = false;
+        BackToOrigin.goback = false;
+        CreateTiles.doUndo = 0;
         Gley.EasyIAP.API.paid = false;
         NetCheckout.Orders.all.Clear();
     }

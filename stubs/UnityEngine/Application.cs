@@ -64,7 +64,8 @@ namespace UnityEngine
             ?? Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + Environment.UserName))).ToLowerInvariant();
         public static string deviceModel { get; } = Read("/sys/class/dmi/id/product_name") ?? "n/a";
         public static DeviceType deviceType => Host.Platform == RuntimePlatform.Android || Host.Platform == RuntimePlatform.IPhonePlayer ? DeviceType.Handheld : DeviceType.Desktop;
-        public static string operatingSystem { get; } = "Linux " + Read("/proc/sys/kernel/osrelease") + " " + Distro() + (Environment.Is64BitOperatingSystem ? " 64bit" : " 32bit");
+        // As Unity writes it on Linux: the kernel's major.minor, e.g. "Linux 6.1 Debian GNU/Linux 12 64bit".
+        public static string operatingSystem { get; } = "Linux " + string.Join(".", (Read("/proc/sys/kernel/osrelease") ?? "").Split('.', '-').Take(2)) + " " + Distro() + (Environment.Is64BitOperatingSystem ? " 64bit" : " 32bit");
         public static string processorType { get; } = Field("/proc/cpuinfo", "model name") ?? RuntimeInformation.ProcessArchitecture.ToString();
         public static int processorCount => Environment.ProcessorCount;
         public static int systemMemorySize { get; } = int.TryParse(Field("/proc/meminfo", "MemTotal:")?.Split(' ')[0], out int kb) ? kb / 1024 : 0;

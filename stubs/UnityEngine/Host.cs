@@ -82,9 +82,11 @@ namespace UnityEngine
             for (int n = (int)Math.Ceiling(seconds * 60 - 1e-3); n > 0; n--) Frame();
         }
 
+        // As Unity's mouse events, it reaches only an object whose collider is on.
         public static void Click(GameObject go)
         {
-            if (!go || !go.activeInHierarchy) return;
+            var collider = go ? go.GetComponent<Collider>() : null;
+            if (!go || !go.activeInHierarchy || collider == null || !collider.enabled) return;
             foreach (var c in go.components.ToArray())
                 if (c is MonoBehaviour mb && !mb.destroyed) Send(mb, "OnMouseDown");
         }
