@@ -16,6 +16,7 @@ public abstract class Session : IDisposable
     protected readonly GameServer Server;
     protected readonly string Home;
     protected readonly List<string> Log = new List<string>();
+    static readonly string UserHome = Environment.GetEnvironmentVariable("HOME");
 
     protected Session()
     {
@@ -86,6 +87,6 @@ public abstract class Session : IDisposable
     {
         Host.Reset();
         Server.Dispose();
-        Environment.SetEnvironmentVariable("HOME", null);
+        Environment.SetEnvironmentVariable("HOME", UserHome);
     }
 }
