@@ -163,26 +163,10 @@ public sealed class GameServer : IDisposable
         Reply(res, 200, "OK");
     }
 
-    // Fields of a POST body (urlencoded or multipart/form-data).
+    // Fields of a POST body (WWWForm sends them urlencoded).
     static NameValueCollection Form(HttpListenerRequest req)
     {
-        string body = new StreamReader(req.InputStream, Encoding.UTF8).ReadToEnd();
-        string type = req.ContentType ?? "";
-        int b = type.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
-        if (!type.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase) || b < 0)
-            return HttpUtility.ParseQueryString(body);
-        var form = new NameValueCollection();
-        string boundary = "--" + type.Substring(b + 9).Trim('"');
-        foreach (string part in body.Split(boundary))
-        {
-            int n = part.IndexOf("name=\"", StringComparison.Ordinal);
-            int blank = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-            if (n < 0 || blank < 0) continue;
-            string key = part.Substring(n + 6, part.IndexOf('"', n + 6) - n - 6);
-            string value = part.Substring(blank + 4);
-            form.Add(key, value.EndsWith("\r\n") ? value.Substring(0, value.Length - 2) : value);
-        }
-        return form;
+        return HttpUtility.ParseQueryString(new StreamReader(req.InputStream, Encoding.UTF8).ReadToEnd());
     }
 
     IEnumerable<string> ReadLines(string file)
