@@ -10,7 +10,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone => true;
-        public float progress => isDone ? 1f : 0f;
     }
 
     public abstract class CustomYieldInstruction : IEnumerator

@@ -232,7 +232,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Host.Log("[log] " + Text(message));
-        public static void LogWarning(object message) => Host.Log("[warning] " + Text(message));
         public static void LogError(object message) => Host.Log("[error] " + Text(message));
         static string Text(object message) => message?.ToString() ?? "Null";
     }
