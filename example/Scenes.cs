@@ -305,13 +305,19 @@ public static class Scenes
 
     static void ProcessorChanged(ToggleProcessors tp, bool isOn) => tp.OnUpdate();
 
-    // Navigation toggles: each has two labels (in colour, out colour); Game scene's first one is New Game.
+    // Navigation toggles: each has two labels (in colour, out colour), both shown only in the Game scene;
+    // elsewhere the first is inactive, so the one shown is child 1. Game scene's first toggle is New Game.
     static void Nav(GameObject canvas, bool gameScene)
     {
         var go = Go("Navigation", canvas);
         var group = go.AddComponent<ToggleGroup>();
         var nav = go.AddComponent<UINavigation>();
-        GameObject T(string name, string label, UnityAction<bool> call) => Tgl(go, name, label, call, group, label).gameObject;
+        GameObject T(string name, string label, UnityAction<bool> call)
+        {
+            var t = Tgl(go, name, label, call, group, label).gameObject;
+            t.transform.GetChild(0).gameObject.SetActive(gameScene);
+            return t;
+        }
         nav.buttonGame = gameScene ? T("NavNewGame", "New Game", nav.OnClickButtonNewGame) : T("NavGame", "Game", nav.OnClickButtonGame);
         nav.buttonSetting = T("NavSettings", "Settings", nav.OnClickButtonSettings);
         nav.buttonScores = T("NavScores", "Scores", nav.OnClickButtonScores);

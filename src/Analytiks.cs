@@ -74,7 +74,7 @@ public class Analytiks : MonoBehaviour
             url="https://www.baknogames.example/analytics/adddevice.php";
             string hashSource=SystemInfo.deviceUniqueIdentifier + "HASH_SALT_PLACEHOLDER";
             string hash = Md5.Md5Sum(hashSource);
-            string tinmezone=(System.DateTime.Now-System.DateTime.UtcNow).ToString().PadRight(9, '.').Substring(0,9);
+            string tinmezone=System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.Now).ToString().PadRight(9, '.').Substring(0,9);
             if(tinmezone[8].ToString()==".") tinmezone=tinmezone.Substring(0,8);
             WWWForm form = new WWWForm();
             form.AddField("uniqueid", SystemInfo.deviceUniqueIdentifier);
@@ -121,7 +121,7 @@ public class Analytiks : MonoBehaviour
         if(Application.platform == RuntimePlatform.IPhonePlayer) theplatform="iOS";
         if(Application.platform == RuntimePlatform.Android) theplatform="Android";
         logDate = System.DateTime.Now.ToString();
-        timeZone=(System.DateTime.Now-System.DateTime.UtcNow).ToString().PadRight(9, '.').Substring(0,9);
+        timeZone=System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.Now).ToString().PadRight(9, '.').Substring(0,9);
         if(timeZone[8].ToString()==".") timeZone=timeZone.Substring(0,8);
         if (!File.Exists(filename))
         {

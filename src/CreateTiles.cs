@@ -284,6 +284,7 @@ public class CreateTiles : MonoBehaviour {
 			GetComponent<AudioSource>().volume = UISettings.volumeFX;
 			GetComponent<AudioSource>().Play();
 			UISettings.startNewGame = false;
+			firstpass = true;
 		}//endif Start
 
 		else {
@@ -370,7 +371,6 @@ public class CreateTiles : MonoBehaviour {
 			mainLight.shadows = LightShadows.None;
 		}
 		checkgame = true;
-		firstpass = true;
 	}
 	public virtual int topfloor(int maxfloors){
 		for (int n = (maxfloors - 1); n > 0; n--) {

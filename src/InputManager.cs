@@ -97,8 +97,8 @@ public class InputManager : MonoBehaviour {
 			if (axisName == "LY") { return -Input.GetAxis(leftStickY);}
 			if (axisName == "RX") { return Input.GetAxis(rightStickX);;}
 			if (axisName == "RY") { return -Input.GetAxis(rightStickY);;}
-			if (axisName == "LT") { return Input.GetAxis(rightStickX);}
-			if (axisName == "RT") { return Input.GetAxis(rightStickY);}
+			if (axisName == "LT") { return Input.GetAxis(leftTrigger);}
+			if (axisName == "RT") { return Input.GetAxis(rightTrigger);}
 			return 0f;
 	}
 

@@ -205,6 +205,7 @@ public class PlayIntroSound : MonoBehaviour
                 }
             }
             CreateTiles.undoMove = PlayerPrefs.GetInt("UndoMove", 0);
+            UISettings.tilesToScore = PlayerPrefs.GetInt("xx", 0) + 1234567890;
         }
 
         yield return new WaitForSeconds(1f * Time.timeScale);

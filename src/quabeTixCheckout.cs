@@ -27,7 +27,7 @@ public class quabeTixCheckout : MonoBehaviour
 
   public static void CancelOrder()
   {
-      checkout.client.ExpireOrder();
+      if (checkout != null) checkout.client.ExpireOrder();
   }
 
   void Update()

@@ -18,6 +18,7 @@ public class BoardTests : Session
         foreach (var t in tiles) { nums[t.z * 200 + t.x * 10 + t.y] = t.f; active[t.z * 200 + t.x * 10 + t.y] = -1; }
         PlayerPrefs.SetString("xGame1", string.Join(",", nums) + ",0");
         PlayerPrefs.SetString("xGame2", string.Join(",", active) + ",0");
+        PlayerPrefs.SetInt("xx", tiles.Length - 1234567890);
         foreach (var kv in prefs.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
             if (kv[1].Contains('.')) PlayerPrefs.SetFloat(kv[0], float.Parse(kv[1], System.Globalization.CultureInfo.InvariantCulture));
             else PlayerPrefs.SetInt(kv[0], int.Parse(kv[1]));
@@ -196,12 +197,14 @@ public class BoardTests : Session
     [Fact]
     public void ClearedBoardScoresThenOpensAboutInTrial()
     {
-        Seed("Time=7.5", (8, 5, 0, 4), (9, 5, 0, 4));
+        Seed("Time=7.5", Pairs);
         Play();
-        Do("click tile[8,5,0]", "click tile[9,5,0]", "wait 0.5");
+        Do("click tile[8,5,0]", "click tile[9,5,0]", "wait 0.5", "press NavSettings", "press NavGame", "wait 0.5", "click tile[8,7,0]", "click tile[9,7,0]", "wait 0.5");
+        Restart();
+        Do("wait 9", "click tile[8,3,0]", "click tile[9,3,0]", "wait 0.5");
         Assert.Equal("GongCleared-English", Gong);
         Assert.Equal("Ending", Playing("Board"));
-        Assert.Equal(Score(2, UINavigation.timer), UISettings.score);
+        Assert.Equal(Score(6, UINavigation.timer), UISettings.score);
         Do("wait 4");
         Assert.Equal("Game", Scene);
         Do("wait 1");

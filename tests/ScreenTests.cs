@@ -136,13 +136,13 @@ public class ScreenTests : Session
 
         Do("press NavSettings");
         Assert.Equal("Settings", Scene);
-        Assert.Equal("Jeu", Text("NavGameLabel"));
+        Assert.Equal("Jeu", Text("NavGameLabelOut"));
         Assert.True(Get<Toggle>("NavSettings").isOn);
         Do("press NavScores");
         Assert.Equal("Scores", Scene);
         Do("press NavAbout");
         Assert.Equal("About", Scene);
-        Assert.Equal("À propos", Text("NavAboutLabel"));
+        Assert.Equal("À propos", Text("NavAboutLabelOut"));
         Do("press NavGame");
         Assert.Equal("Game", Scene);
         Assert.Equal(board, Board());
@@ -218,19 +218,29 @@ public class ScreenTests : Session
     [Fact]
     public void LanguagesReloadEveryText()
     {
+        Dictionary<string, string> Texts(string lang) => File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "Languages", lang + ".txt"))
+            .Where(l => l.Contains('=')).Select(l => l.Split('=', 2)).ToDictionary(w => w[0], w => w[1]);
+        IEnumerable<string> NavShown() => Obj("Navigation").GetComponentsInChildren<Text>().Select(t => t.text);
         Play();
         Do("press NavSettings");
         foreach (string lang in LanguageManager.langNames)
         {
             Do($"press {lang}", "frames 2");
-            var texts = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "Languages", lang + ".txt"))
-                .Where(l => l.Contains('=')).Select(l => l.Split('=', 2)).ToDictionary(w => w[0], w => w[1]);
+            var texts = Texts(lang);
             Assert.Equal(texts["Difficulty"], Text("DifficultyTitle"));
             Assert.Equal(texts["Hard"], Text("HardLabel"));
-            Assert.Equal(texts["Game"], Text("NavGameLabel"));
+            Assert.Equal(texts["Game"], Text("NavGameLabelOut"));
             Assert.Equal(texts["Music Volume"], Text("MusicVolumeText"));
         }
-        Do("press Arabic", "frames 2", "press NavGame");
+        Do("press Arabic", "frames 2");
+        var ar = Texts("Arabic");
+        string[] nav = { ar["Game"], ar["Settings"], ar["Scores"], ar["About"] };
+        Assert.Equal(nav, NavShown());
+        Do("press NavScores");
+        Assert.Equal(nav, NavShown());
+        Do("press NavAbout");
+        Assert.Equal(nav, NavShown());
+        Do("press NavGame");
         Assert.Equal("طريقة اللعب", Text("GuideTitle"));
         Assert.Equal(TextAnchor.MiddleRight, Get<Text>("GuideText").alignment);
         Assert.Equal(TextAnchor.MiddleCenter, Get<Text>("GuideTitle").alignment);
@@ -384,6 +394,7 @@ public class ScreenTests : Session
         PlayerPrefs.SetString("xGame1", string.Join(",", nums.Cast<int>()) + ",0");
         PlayerPrefs.SetString("xGame2", string.Join(",", active.Cast<int>()) + ",0");
         PlayerPrefs.SetInt("BoardHeight", moves);
+        PlayerPrefs.SetInt("xx", tiles.Length - 1234567890);
     }
 
     // Quits, seeds what the player's files would hold, and plays again.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using NetCheckout;
 using UnityEngine;
 using UnityEngine.UI;
@@ -188,6 +189,10 @@ public class ServiceTests : Session
         Assert.Contains("scene=About&event=Load Scene", log);
         Assert.Contains("scene=About&event=Purchase License", log);
         Assert.Contains("scene=About&event=Quit Game", log);
+        TimeSpan offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+        string zone = (offset < TimeSpan.Zero ? "-" : "") + offset.ToString(@"hh\:mm\:ss");
+        Assert.Contains("timezone=" + zone + "&", log);
+        Assert.Equal(new[] { zone }, Regex.Matches(log, "tinmezone=([^&\n]*)").Select(m => m.Groups[1].Value).Distinct());
     }
 
     [Fact]
@@ -214,6 +219,9 @@ public class ServiceTests : Session
         Do("press Button");
         Assert.Contains("[open-url] https://checkout.stripe.example/pay/" + order.id, Log);
         Assert.Equal("Waiting for your payment", Text("Header"));
+        Do("press Cancel");
+        Assert.False(Shown("OrderWindow(Clone)"));
+        Assert.DoesNotContain(Log, l => l.StartsWith("[exception]"));
     }
 
     [Fact]
@@ -268,10 +276,13 @@ public class ServiceTests : Session
         Assert.Contains("A down", Pad("joybutton \"joystick button 0\" down"));
         Assert.Contains("DPU down", Pad("joyaxis \"7th axis\" 1"));
         Assert.Contains("DPD down", Pad("joyaxis \"7th axis\" -1"));
-        Assert.Contains("SLB down", Pad("joyaxis \"3rd axis\" 1"));
+        Assert.StartsWith("[pad] RX=0.3, A held", Pad("joyaxis \"4rd axis\" 0.3"));
+        string pulled = Pad("joyaxis \"3rd axis\" 1");
+        Assert.Contains("RX=0.3, LT=1, RT=1, A held", pulled);
+        Assert.Contains("SLB down", pulled);
         Assert.Contains("SRB down", Pad("joyaxis \"3rd axis\" -1"));
 
-        Do("joybutton \"joystick button 0\" up", "joyaxis \"3rd axis\" 0");
+        Do("joybutton \"joystick button 0\" up", "joyaxis \"3rd axis\" 0", "joyaxis \"4rd axis\" 0");
         Assert.Equal("[pad] Amazon", Pad("joystick \"Samsung EI-GP20\""));
         Assert.Contains("DPD down", Pad("joyaxis \"6th axis\" 1"));
         Assert.Contains("SLB down", Pad("joybutton \"joystick button 4\" down"));

@@ -47,6 +47,7 @@ public abstract class Session : IDisposable
         CreateTiles.doUndo = 0;
         Gley.EasyIAP.API.paid = false;
         NetCheckout.Orders.all.Clear();
+        typeof(quabeTixCheckout).GetField("checkout", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
     // Starts the game as the example does, with the server up unless offline; "--store Steam" etc.
