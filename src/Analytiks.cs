@@ -120,7 +120,7 @@ public class Analytiks : MonoBehaviour
         if(Application.platform == RuntimePlatform.LinuxPlayer) theplatform="Linux";
         if(Application.platform == RuntimePlatform.IPhonePlayer) theplatform="iOS";
         if(Application.platform == RuntimePlatform.Android) theplatform="Android";
-        logDate = System.DateTime.Now.ToString();
+        logDate = System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
         timeZone=System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.Now).ToString().PadRight(9, '.').Substring(0,9);
         if(timeZone[8].ToString()==".") timeZone=timeZone.Substring(0,8);
         if (!File.Exists(filename))

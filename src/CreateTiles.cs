@@ -646,7 +646,7 @@ public class CreateTiles : MonoBehaviour {
 		if (directionChosen) {
 			float dotProduct=Vector2.Dot (direction1.normalized, direction2.normalized);
 			float dotProduct2=Vector2.Dot (direction1.normalized, direction3.normalized);
-			if ((dotProduct- dotProduct2)<0.001f) {
+			if (Mathf.Abs(dotProduct- dotProduct2)<0.001f) {
 				StartCoroutine(undo());
             }
 			directionChosen=false;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class InputManager : MonoBehaviour {
 
@@ -166,18 +167,18 @@ public class InputManager : MonoBehaviour {
         if (analogDpad)
         {
             float dPadVal = Input.GetAxis(dPadX);
-            if (buttonName == "DPL") { if (dPadVal < -0.5) { return true; } else { return false; } }
-            if (buttonName == "DPR") { if (dPadVal > 0.5) { return true; } else { return false; } }
+            if (buttonName == "DPL") { return AnalogChange("DPL", dPadVal < -0.5, true); }
+            if (buttonName == "DPR") { return AnalogChange("DPR", dPadVal > 0.5, true); }
             dPadVal = Input.GetAxis(dPadY);
             if (invertedYPad)
             {
-                if (buttonName == "DPU") { if (dPadVal > 0.5) { return true; } else { return false; } }
-                if (buttonName == "DPD") { if (dPadVal < -0.5) { return true; } else { return false; } }
+                if (buttonName == "DPU") { return AnalogChange("DPU", dPadVal > 0.5, true); }
+                if (buttonName == "DPD") { return AnalogChange("DPD", dPadVal < -0.5, true); }
             }
             else
             {
-                if (buttonName == "DPU") { if (dPadVal < -0.5) { return true; } else { return false; } }
-                if (buttonName == "DPD") { if (dPadVal > 0.5) { return true; } else { return false; } }
+                if (buttonName == "DPU") { return AnalogChange("DPU", dPadVal < -0.5, true); }
+                if (buttonName == "DPD") { return AnalogChange("DPD", dPadVal > 0.5, true); }
             }
         }
         else
@@ -199,8 +200,8 @@ public class InputManager : MonoBehaviour {
         if (analogTriggers)
         {
             float val = Input.GetAxis(leftTrigger);
-            if (buttonName == "SLB") { if (val > 0.7) { return true; } else { return false; } }
-            if (buttonName == "SRB") { if (val < -0.7) { return true; } else { return false; } }
+            if (buttonName == "SLB") { return AnalogChange("SLB", val > 0.7, true); }
+            if (buttonName == "SRB") { return AnalogChange("SRB", val < -0.7, true); }
         }
         else
         {
@@ -223,18 +224,18 @@ public class InputManager : MonoBehaviour {
         if (analogDpad)
         {
             float dPadVal = Input.GetAxis(dPadX);
-            if (buttonName == "DPL") { if (dPadVal > -0.5) { return true; } else { return false; } }
-            if (buttonName == "DPR") { if (dPadVal < 0.5) { return true; } else { return false; } }
+            if (buttonName == "DPL") { return AnalogChange("DPL", dPadVal < -0.5, false); }
+            if (buttonName == "DPR") { return AnalogChange("DPR", dPadVal > 0.5, false); }
             dPadVal = Input.GetAxis(dPadY);
             if (invertedYPad)
             {
-                if (buttonName == "DPU") { if (dPadVal < 0.5) { return true; } else { return false; } }
-                if (buttonName == "DPD") { if (dPadVal > -0.5) { return true; } else { return false; } }
+                if (buttonName == "DPU") { return AnalogChange("DPU", dPadVal > 0.5, false); }
+                if (buttonName == "DPD") { return AnalogChange("DPD", dPadVal < -0.5, false); }
             }
             else
             {
-                if (buttonName == "DPU") { if (dPadVal > -0.5) { return true; } else { return false; } }
-                if (buttonName == "DPD") { if (dPadVal < 0.5) { return true; } else { return false; } }
+                if (buttonName == "DPU") { return AnalogChange("DPU", dPadVal < -0.5, false); }
+                if (buttonName == "DPD") { return AnalogChange("DPD", dPadVal > 0.5, false); }
             }
         }
         else
@@ -256,8 +257,8 @@ public class InputManager : MonoBehaviour {
         if (analogTriggers)
         {
             float val = Input.GetAxis(leftTrigger);
-            if (buttonName == "SLB") { if (val < 0.7) { return true; } else { return false; } }
-            if (buttonName == "SRB") { if (val > -0.7) { return true; } else { return false; } }
+            if (buttonName == "SLB") { return AnalogChange("SLB", val > 0.7, false); }
+            if (buttonName == "SRB") { return AnalogChange("SRB", val < -0.7, false); }
         }
         else
         {
@@ -272,6 +273,21 @@ public class InputManager : MonoBehaviour {
 
         return false;
 
+    }
+
+    // Analog D-pad directions and triggers: the frame each was last read, and whether it was held in
+    // the frame before that and in that frame.
+    static Dictionary<string, (int frame, bool before, bool now)> analogStates = new Dictionary<string, (int frame, bool before, bool now)>();
+
+    // Down (or up) only in the frame an analog button's held state changes, as for a digital button.
+    static bool AnalogChange(string buttonName, bool held, bool down)
+    {
+        if (!analogStates.TryGetValue(buttonName, out var state) || state.frame != Time.frameCount)
+        {
+            state = (Time.frameCount, state.now, held);
+            analogStates[buttonName] = state;
+        }
+        return held == down && state.before != held;
     }
 
     static void SetSamsungPAD()
@@ -299,6 +315,8 @@ public class InputManager : MonoBehaviour {
         analogTriggers = false;
         
 
+        leftTop = "joystick button 6";
+        rightTop = "joystick button 7";
         leftBottom = "joystick button 4";
         rightBottom = "joystick button 5";
 
@@ -395,5 +413,8 @@ public class InputManager : MonoBehaviour {
 
         leftBottom = "joystick button 10";
         rightBottom = "joystick button 11";
+
+        extraButt1 = "joystick button 0";
+        extraButt2 = "joystick button 3";
     }
 }

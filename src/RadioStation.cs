@@ -124,12 +124,9 @@ public class RadioStation : MonoBehaviour {
 			offline = true;
 		}
 		
-		// Only a local-area connection counts as online, so mobile data plays from the cache. This
-		// overrides the fetch result above.
+		// Only a local-area connection counts as online, so mobile data plays from the cache too.
 		if (Application.internetReachability != NetworkReachability.ReachableViaLocalAreaNetwork) {
 			offline = true;
-		} else {
-			offline = false;
 		}
 		
 		StartCoroutine(GetNewSong());
@@ -180,7 +177,7 @@ public class RadioStation : MonoBehaviour {
 		if(urlsongs.result == UnityWebRequest.Result.ConnectionError  || urlsongs.result == UnityWebRequest.Result.ProtocolError ){
 			status="failed";
 			urlsongs.Dispose();
-			yield return null;
+			yield break;
 		}
 		else {
 			theurl = urlsongs.downloadHandler.text;
@@ -224,15 +221,15 @@ public class RadioStation : MonoBehaviour {
 				UnityWebRequest geturl = UnityWebRequest.Get("file://"+songspath + separator + "songs.txt");
 				yield return geturl.SendWebRequest();
 				songs = geturl.downloadHandler.text;
+				geturl.Dispose();
 				if(Directory.GetFiles(songspath).Length < 3) {//DS_store + songs.txt files that we already have
 					status="failed";
-					geturl.Dispose();
-					yield return null;
+					yield break;
 				}
 			} else {
 				status = "failed";
-				www.Dispose ();
-				yield return null;
+				if (www != null) www.Dispose ();
+				yield break;
 			}
 		}
 		
@@ -249,8 +246,8 @@ public class RadioStation : MonoBehaviour {
 		songfilename = thesongurl + ext;
 		
 		// Retries with a new random line, one frame per attempt, until the line has not been
-		// played, its file stays inside the songs folder and, when offline, is already cached.
-		while(played(theline) || !inSongsFolder(songfilename) || (offline && !File.Exists (songspath + separator + songfilename))) {
+		// played and can be played.
+		while(played(theline) || !playable(theline)) {
 			theline = lines[UnityEngine.Random.Range(0,lines.Length)];
 			words = theline.Split(","[0]);	
 			thesongurl = words[0].Replace(" ",""); //avoid spaces in mp3 names
@@ -259,9 +256,9 @@ public class RadioStation : MonoBehaviour {
 		}
 		
 		playedSongs.Add(theline);
-		// Once every line has been played, the history is cleared so all tracks become eligible
-		// again.
-		if(lines.Length == playedSongs.Count) {
+		// Once every line that can be played has been played, the history is cleared so all tracks
+		// become eligible again.
+		if(!Array.Exists(lines, line => playable(line) && !played(line))) {
 			playedSongs.Clear();
 		}
 		song = words[0];//keep spaces in the song name to show on screen
@@ -292,6 +289,13 @@ public class RadioStation : MonoBehaviour {
 			// Only a successful download is cached; the clip below comes from the request itself.
 			if (www.result != UnityWebRequest.Result.ConnectionError &&  www.result != UnityWebRequest.Result.ProtocolError) {
 				File.WriteAllBytes (songspath + separator + songfilename, abytes);
+			} else {
+				// A failed download counts as offline, as a failed list fetch does: the next track
+				// comes from the cache.
+				www.Dispose();
+				offline = true;
+				StartCoroutine(GetNewSong());
+				yield break;
 			}
 			
 		} else {
@@ -316,6 +320,16 @@ public class RadioStation : MonoBehaviour {
 		
 		www.Dispose();
 		
+	}
+	
+	/// <summary>
+	/// A line can be played when it has its three fields, its file stays inside the songs folder and,
+	/// when offline, is already cached.
+	/// </summary>
+	bool playable(string line) {
+		string[] fields = line.Split(","[0]);
+		string filename = fields[0].Replace(" ","") + ext;
+		return fields.Length > 2 && inSongsFolder(filename) && !(offline && !File.Exists (songspath + separator + filename));
 	}
 	
 	bool inSongsFolder(string name) {

@@ -20,6 +20,7 @@ public class UINavigation : MonoBehaviour
     private string sceneName;
     private bool changeLanguage;
     private bool loadedScene;
+    private bool quitSaved;
     private Color[] prevPixels = new Color[0];
 
     private float sizeScroll = 0.3f;  //always less than 1
@@ -73,7 +74,7 @@ public class UINavigation : MonoBehaviour
                 if (sceneName == "Game" && UIAbout.appStore != AppStore.Oculus)
                 {
                     var texture = new Texture2D(512, 512, TextureFormat.RGB24, false);
-                    texture.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
+                    texture.ReadPixels(new Rect(0f, 0f, Mathf.Min(Screen.width, 512), Mathf.Min(Screen.height, 512)), 0, 0);
                     texture.Apply();
                     var pixels = texture.GetPixels(0);
                     Destroy(texture);
@@ -226,6 +227,9 @@ public class UINavigation : MonoBehaviour
 
     void OnApplicationQuit()
     {
+        // The Quit in SavePrefs comes back here: that time the quit goes ahead.
+        if (quitSaved) return;
+        quitSaved = true;
         Application.CancelQuit();
         StartCoroutine(Analytiks.LogEvent("Quit Game"));
 

@@ -288,10 +288,13 @@ public class UIScores : MonoBehaviour
             lines = puntajes.Split("\n"[0]);
             linecount = lines.Length - 1;
 
-            // get last score
-            words = lines[linecount - 1].Split(" "[0]);
-            var size = words.Length - 1;
-            lastscore = int.Parse(words[size]);
+            // get last score, when the list has one
+            if (linecount > 0)
+            {
+                words = lines[linecount - 1].Split(" "[0]);
+                var size = words.Length - 1;
+                lastscore = int.Parse(words[size]);
+            }
 
             // get score minus 1
             if (lines.Length>9 && !string.IsNullOrEmpty(lines[9]))
@@ -321,6 +324,10 @@ public class UIScores : MonoBehaviour
                 playerlist = playerlist.Substring(1);
                 scoreList = scoreList.Substring(1);
             } 
+            else
+            {
+                errormsgGlobal = ""; // no scores yet: the list stays empty
+            }
         }
         hs_get.Dispose();
         updateScore = true;

@@ -318,6 +318,11 @@ public class ScreenTests : Session
         Assert.Equal(sorted.Select(r => r.Item2.ToString("n0")), Column("GlobalScores"));
         Assert.Equal("1,234,567", Column("GlobalScores")[0]);
         Assert.Equal("Top Dog Ace", Names()[0]);
+
+        File.WriteAllText(Path.Combine(Server.DataDir, "scores.txt"), "");
+        Do("press NavAbout", "press NavScores", "wait 0.1");
+        Assert.DoesNotContain(Log, l => l.StartsWith("[exception]"));
+        Assert.False(Shown("GlobalMessage"));
     }
 
     // The local top 10: a new score replaces the lowest and the list stays sorted, in prefs too.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -154,6 +155,11 @@ public class ServiceTests : Session
     [Fact]
     public void MusicPlaysNewSongsCachesThemInvertedAndPlaysOffline()
     {
+        Play(offline: true);
+        Do("wait 12");
+        Assert.DoesNotContain(Log, l => l.StartsWith("[exception]"));
+        Do("quit");
+        Host.Reset();
         Play();
         string folder = Directory.GetDirectories(Home, "Songs", SearchOption.AllDirectories).Single();
         Assert.StartsWith(Path.Combine(Home, "Documents", "Library", "Application Support"), folder);
@@ -173,16 +179,51 @@ public class ServiceTests : Session
         Play(offline: true);
         WaitFor(() => Radio.isPlaying, 15);
         Assert.Equal(3, Directory.GetFiles(folder).Length);
+        NextSong();
+        NextSong();
+
+        // Online, a song the server has lost plays no more: the cached ones go on.
+        string[] kept = Songs(folder).Select(Path.GetFileName).ToArray();
+        Do("quit");
+        Host.Reset();
+        foreach (string song in Directory.GetFiles(Path.Combine(Server.DataDir, "songs")))
+            if (!kept.Contains(Path.GetFileName(song))) File.Delete(song);
+        Play();
+        WaitFor(() => Radio.isPlaying, 15);
+        NextSong();
+        NextSong();
+
+        // The empty line after a trailing newline is never picked.
+        Do("quit");
+        Host.Reset();
+        File.WriteAllText(Path.Combine(Server.DataDir, "songs.txt"), Path.GetFileNameWithoutExtension(kept[0]) + ",Test,10\n");
+        Play();
+        WaitFor(() => Radio.isPlaying, 15);
+        NextSong();
+        Assert.DoesNotContain(Log, l => l.StartsWith("[exception]"));
+    }
+
+    void NextSong()
+    {
+        WaitFor(() => !Radio.isPlaying, 10);
+        WaitFor(() => Radio.isPlaying, 160);
     }
 
     [Fact]
     public void AnalyticsReportsTheDeviceOnceAndLogsEvents()
     {
-        Play();
-        Do("press NavAbout", "press LicenseButton", "press Cancel");
-        Restart();
-        Do("wait 9");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+        try
+        {
+            Play();
+            Do("press NavAbout", "press LicenseButton", "press Cancel");
+            Restart();
+            Do("wait 9");
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
         string log = Uri.UnescapeDataString(AnalyticsLog);
+        Assert.Matches(@"&date=\d\d/\d\d/\d{4}&time=\d\d:\d\d:\d\d&", log);
         Assert.Single(log.Split('\n'), l => l.StartsWith("/analytics/adddevice.php"));
         Assert.Contains("scene=Splash&event=Start Game", log);
         Assert.Contains("scene=Game&event=Load Scene", log);
@@ -272,9 +313,11 @@ public class ServiceTests : Session
         Assert.Equal("[pad] DPU held, SLB down", Pad("joybutton \"joystick button 8\" down"));
         Assert.Equal("[pad] idle", Do("joybutton \"joystick button 4\" up", "joybutton \"joystick button 8\" up", "joyaxis \"7th axis\" 1").Trim().Split('\n').Last());
 
+        Do("joyaxis \"7th axis\" 0");
         Assert.Equal("[pad] XBox", Pad("joystick \"Controller (XBOX 360 For Windows)\""));
-        Assert.Contains("A down", Pad("joybutton \"joystick button 0\" down"));
+        Assert.Equal("[pad] A down", Pad("joybutton \"joystick button 0\" down"));
         Assert.Contains("DPU down", Pad("joyaxis \"7th axis\" 1"));
+        Assert.Equal("[pad] A held, DPU held", Pad("joyaxis \"7th axis\" 1"));
         Assert.Contains("DPD down", Pad("joyaxis \"7th axis\" -1"));
         Assert.StartsWith("[pad] RX=0.3, A held", Pad("joyaxis \"4rd axis\" 0.3"));
         string pulled = Pad("joyaxis \"3rd axis\" 1");
@@ -282,10 +325,16 @@ public class ServiceTests : Session
         Assert.Contains("SLB down", pulled);
         Assert.Contains("SRB down", Pad("joyaxis \"3rd axis\" -1"));
 
-        Do("joybutton \"joystick button 0\" up", "joyaxis \"3rd axis\" 0", "joyaxis \"4rd axis\" 0");
+        Do("joybutton \"joystick button 0\" up", "joyaxis \"3rd axis\" 0", "joyaxis \"4rd axis\" 0", "joyaxis \"7th axis\" 0");
         Assert.Equal("[pad] Amazon", Pad("joystick \"Samsung EI-GP20\""));
         Assert.Contains("DPD down", Pad("joyaxis \"6th axis\" 1"));
         Assert.Contains("SLB down", Pad("joybutton \"joystick button 4\" down"));
+        Assert.Contains("SLT down", Pad("joybutton \"joystick button 6\" down"));
+
+        Do("joyaxis \"6th axis\" 0", "joybutton \"joystick button 4\" up", "joybutton \"joystick button 6\" up");
+        Host.Platform = RuntimePlatform.IPhonePlayer;
+        Pad("joystick MOCUTE-050_1BF3_300B");
+        Assert.Equal("[pad] X1 down", Pad("joybutton \"joystick button 0\" down"));
     }
 
     AudioSource Radio => Get<AudioSource>("RadioStation");

@@ -84,12 +84,13 @@ namespace NetCheckout
             button.GetComponentInChildren<Text>().text = LanguageManager.GetText(text);
             SetButtonActive(true);
 
-			// Compares with localized text, not the key; an unassigned toggleGroup is skipped.
-			if (text == LanguageManager.GetText("Buy") && toggleGroup) {
+			// Compares the shown text, so the key and its localized text both match; an unassigned
+			// toggleGroup is skipped.
+			if (LanguageManager.GetText(text) == LanguageManager.GetText("Buy") && toggleGroup) {
 				toggleGroup.gameObject.SetActive (true);
 			}
 
-            if (text == LanguageManager.GetText("OK"))
+            if (LanguageManager.GetText(text) == LanguageManager.GetText("OK"))
             {
                 button.onClick.AddListener(DestroyMe);
             }

@@ -218,6 +218,7 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float smoothDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
+        public static int frameCount => Host.frame;
 
         internal static void Advance()
         {

@@ -175,6 +175,7 @@ namespace UnityEngine
         public const float PI = (float)Math.PI, Deg2Rad = PI / 180f;
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
+        public static int Min(int a, int b) => Math.Min(a, b);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Floor(float f) => (float)Math.Floor(f);
