@@ -18,7 +18,7 @@ public class ScreenTests : Session
     // A fixed seed keeps the boards repeatable.
     public ScreenTests() => UnityEngine.Random.InitState(7);
 
-    // Job 9: without licence or tokens the 20th match ends the trial; the 19th does not.
+    // Without licence or tokens the 20th match ends the trial; the 19th does not.
     [Fact]
     public void TrialEndsAtTheTwentiethMatch()
     {
@@ -35,7 +35,7 @@ public class ScreenTests : Session
         Assert.True(Board().Count > 6);
     }
 
-    // Job 9: with store-bought tokens the 20th match asks the token server to charge one; it refuses.
+    // With store-bought tokens the 20th match asks the token server to charge one; it refuses.
     [Fact]
     public void TokensChargeThroughTheTokenServer()
     {
@@ -56,7 +56,7 @@ public class ScreenTests : Session
         Assert.False(UIAbout.coincharged);
     }
 
-    // Job 10: time and tiles left, the instructions until a key; relax mode hides the counters; mobile texts.
+    // Time and tiles left, the instructions until a key; relax mode hides the counters; mobile texts.
     [Fact]
     public void GameScreenShowsTimeTilesAndInstructions()
     {
@@ -80,7 +80,7 @@ public class ScreenTests : Session
         Assert.DoesNotContain("Press H", Text("GuideText"));
     }
 
-    // Job 11: the camera spins until the player acts, then orbits and zooms by keys and mouse; c resets.
+    // The camera spins until the player acts, then orbits and zooms by keys and mouse; c resets.
     [Fact]
     public void CameraOrbitsAndZooms()
     {
@@ -122,7 +122,7 @@ public class ScreenTests : Session
         Assert.True(Distance() < d - 1);
     }
 
-    // Job 12: the navigation switches scenes with labels in the player's language, logging each load.
+    // The navigation switches scenes with labels in the player's language, logging each load.
     [Fact]
     public void NavigationSwitchesScenes()
     {
@@ -154,7 +154,7 @@ public class ScreenTests : Session
         Assert.Equal(new[] { "Game", "Settings", "Scores", "About", "Game", "Game" }, loads);
     }
 
-    // Job 13: quitting saves the settings and the board; the next start rebuilds that board.
+    // Quitting saves the settings and the board; the next start rebuilds that board.
     [Fact]
     public void QuitAndResumeKeepsTheBoard()
     {
@@ -174,7 +174,7 @@ public class ScreenTests : Session
         Assert.False(Get<Toggle>("ShowInstructions").isOn);
     }
 
-    // Job 14: difficulty, volumes, options and the tile set; a difficulty or relax change starts a new game.
+    // Difficulty, volumes, options and the tile set; a difficulty or relax change starts a new game.
     [Fact]
     public void SettingsChangeTheGame()
     {
@@ -214,7 +214,7 @@ public class ScreenTests : Session
         Assert.False(Shown("TimeText"));
     }
 
-    // Job 15: each of the 12 languages reloads the texts; Arabic right-aligns.
+    // Each of the 12 languages reloads the texts; Arabic right-aligns.
     [Fact]
     public void LanguagesReloadEveryText()
     {
@@ -247,7 +247,7 @@ public class ScreenTests : Session
         Assert.Equal("لعبة جديدة", Text("NavNewGameLabel"));
     }
 
-    // Job 16: the global and local lists; a licensed player's new best is posted under a forum name.
+    // The global and local lists; a licensed player's new best is posted under a forum name.
     [Fact]
     public void ScoresPostANewBest()
     {
