@@ -74,8 +74,8 @@ public class Analytiks : MonoBehaviour
             url="https://www.baknogames.example/analytics/adddevice.php";
             string hashSource=SystemInfo.deviceUniqueIdentifier + "HASH_SALT_PLACEHOLDER";
             string hash = Md5.Md5Sum(hashSource);
-            string tinmezone=System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.Now).ToString().PadRight(9, '.').Substring(0,9);
-            if(tinmezone[8].ToString()==".") tinmezone=tinmezone.Substring(0,8);
+            string timezone=System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.Now).ToString().PadRight(9, '.').Substring(0,9);
+            if(timezone[8].ToString()==".") timezone=timezone.Substring(0,8);
             WWWForm form = new WWWForm();
             form.AddField("uniqueid", SystemInfo.deviceUniqueIdentifier);
             form.AddField("devicemodel", SystemInfo.deviceModel);
@@ -91,7 +91,7 @@ public class Analytiks : MonoBehaviour
             form.AddField("locationservice",locationservice);
             form.AddField("imageeffects",imageeffects);
             form.AddField("shadows",shadows);
-            form.AddField("timezone", tinmezone);
+            form.AddField("timezone", timezone);
             form.AddField("hash", hash);
             UnityWebRequest deviceLogPost = UnityWebRequest.Post(url, form);
             yield return deviceLogPost.SendWebRequest();

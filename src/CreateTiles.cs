@@ -385,7 +385,7 @@ public class CreateTiles : MonoBehaviour {
 		return 0;
 	}
 	public static int undoMove;
-	bool undoRunnig;
+	bool undoRunning;
 	public static int doUndo;
 	GameObject pair ;
 	bool freeLeft;
@@ -608,7 +608,7 @@ public class CreateTiles : MonoBehaviour {
 		if (Input.GetKeyDown ("z") && (Input.GetKey ("left cmd") || Input.GetKey ("right cmd")) || Input.GetKeyDown ("u")) {
 			StartCoroutine(undo());
 		}
-		if (Input.touchCount > 0 && !undoRunnig) {
+		if (Input.touchCount > 0 && !undoRunning) {
 			if (Input.touchCount == 3) {
 				Touch theTouch = Input.GetTouch (0);
 				Touch theTouch2 = Input.GetTouch (1);
@@ -709,7 +709,7 @@ public class CreateTiles : MonoBehaviour {
 				GetComponent<AudioSource>().volume = UISettings.volumeFX;
 				GetComponent<AudioSource>().Play();
 			}
-			undoRunnig = false;		
+			undoRunning = false;		
 		}
 	}
 

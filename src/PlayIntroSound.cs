@@ -504,7 +504,7 @@ public class PlayIntroSound : MonoBehaviour
             }
             SceneManager.LoadScene("Game");
         }
-        UpdatetInterface();
+        UpdateInterface();
     }
 
     public void InitInterface()
@@ -512,7 +512,7 @@ public class PlayIntroSound : MonoBehaviour
         textMessage.gameObject.SetActive(false);
         buttonDownload.gameObject.SetActive(false);
     }
-    public void UpdatetInterface()
+    public void UpdateInterface()
     {
         if (!string.IsNullOrEmpty(messageString))
         {

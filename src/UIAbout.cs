@@ -133,7 +133,7 @@ public class UIAbout : MonoBehaviour
 	public DialogAbout dialogAbout;
 
 	// manual unlock
-	private bool manualUnock = false;
+	private bool manualUnlock = false;
 
 	public static UnlockOption[] unlockOptions;
 	public static string orderID;
@@ -331,7 +331,7 @@ public class UIAbout : MonoBehaviour
 		textAboutManualUnlockLong.text = LanguageManager.GetText("AboutManualUnlockLong");
 
 		// label for manual unlock
-		if (manualUnock)
+		if (manualUnlock)
 		{
 			textButtonManualUnlock.text = LanguageManager.GetText("Automatic Unlock");
 			textAboutManualUnlock.text = LanguageManager.GetText("AboutAutomaticUnlock");
@@ -483,7 +483,7 @@ public class UIAbout : MonoBehaviour
 			panelLogoSpace.SetActive(false);
 			panelPurchaseUnibill.SetActive(false);
 
-			if (manualUnock)
+			if (manualUnlock)
 			{
 				panelUnlock.SetActive(true);
 				panelPurchase.SetActive(false);
@@ -570,12 +570,12 @@ public class UIAbout : MonoBehaviour
 	// OnClick
 	public void OnClickManualUnlock()
 	{
-		if (!online && !manualUnock)
+		if (!online && !manualUnlock)
 		{
 			messageString = LanguageManager.GetText("InternetError");
 			return;
 		}
-		manualUnock = !manualUnock;
+		manualUnlock = !manualUnlock;
 		UpdateInterface();
 	}
 

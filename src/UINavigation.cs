@@ -46,7 +46,7 @@ public class UINavigation : MonoBehaviour
         if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
             isMobile = true;
 
-        SetLanguageButttons();
+        SetLanguageButtons();
         InitializeInterfaz();
 
         loadedScene = true;
@@ -124,7 +124,7 @@ public class UINavigation : MonoBehaviour
 
         if (sceneName == "Settings")
         {
-            SetLanguageButttons();
+            SetLanguageButtons();
         }      
     }
 
@@ -145,7 +145,7 @@ public class UINavigation : MonoBehaviour
         buttonAbout.transform.GetChild(1).GetComponent<Text>().color = (sceneName == "About") ? Color.black : Color.white;
     }
 
-    private void SetLanguageButttons()
+    private void SetLanguageButtons()
     {
         //en cada escena se setean los label de botones
         if (changeLanguage || sceneName != "Settings")

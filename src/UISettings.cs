@@ -17,7 +17,7 @@ public class UISettings : MonoBehaviour
 
     float sizeScroll = 0.3f;
 
-    static public int selectionLevel = 0;        // 0 Beginner, 1 Intermediat, 2 Advanced
+    static public int selectionLevel = 0;        // 0 Beginner, 1 Intermediate, 2 Advanced
 
     [Header("Toggle Menu Difficulty")]
     [SerializeField] public Text textDifficulty;
