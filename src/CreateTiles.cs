@@ -185,15 +185,15 @@ public class CreateTiles : MonoBehaviour {
 			BoolArray2 [tilerange * 2 - 1] [tilerange - 1] = 0;
 			BoolArray2 [tilerange * 2 - 2] [tilerange - 1] = 0;
 			BoolArray2 [tilerange * 2 - 1] [tilerange - 2] = 0;
-			int theclength = 0;
+			int randomGaps = 0;
 			if (tilerange == 3) {
-				theclength = 3;
+				randomGaps = 3;
 			}
 			if (tilerange == 4) {
-				theclength = 5;
+				randomGaps = 5;
 			}
 			if (tilerange == 5) {
-				theclength = 6;
+				randomGaps = 6;
 				BoolArray [9] [0] = 0;
 				BoolArray [9] [1] = 0;
 				BoolArray [9] [2] = 0;
@@ -215,7 +215,7 @@ public class CreateTiles : MonoBehaviour {
 
 			int initialx = tilerange * 2 - 1;
 			int initialz = tilerange - 1;
-			for (int u = 0; u < theclength; u++) {
+			for (int u = 0; u < randomGaps; u++) {
 				while (BoolArray [initialx] [initialz] == 0) {
 					initialx = UnityEngine.Random.Range (0, tilerange * 2);
 					initialz = UnityEngine.Random.Range (0, tilerange);
@@ -405,7 +405,7 @@ public class CreateTiles : MonoBehaviour {
 			}
 			hinted=false;
 			tilecount=0;
-			List<int> theclist=new List<int>();
+			List<int> freeFaces=new List<int>();
 			for (int n = 0; n < maxfloors; n++) {		
 				for (int j = 0; j < 20; ++j) {
 					for (int m = 0; m < 10; ++m) {
@@ -413,7 +413,7 @@ public class CreateTiles : MonoBehaviour {
 							tilecount++;
 							if (ActiveArray[j-1][m][n] != -1 || ActiveArray[j+1][m][n] != -1) {
 								if(ActiveArray[j][m][n+1]!=-1) {
-									theclist.Add(NumsArray[j][m][n]);
+									freeFaces.Add(NumsArray[j][m][n]);
 								}
 							}
 						}
@@ -433,16 +433,16 @@ public class CreateTiles : MonoBehaviour {
 				UISettings.startNewGame=true;
 
 			} else {
-				bool innerblock=false;
-				for (int j=0; j<theclist.Count-1; j++){
-					for (int i=j+1; i<theclist.Count; i++){
-						if (theclist[j]==theclist[i]){
-							innerblock=true;
+				bool freePair=false;
+				for (int j=0; j<freeFaces.Count-1; j++){
+					for (int i=j+1; i<freeFaces.Count; i++){
+						if (freeFaces[j]==freeFaces[i]){
+							freePair=true;
 						}
 					}
 				}
 
-				if (!innerblock && tilecount%2==0){
+				if (!freePair && tilecount%2==0){
 					GetComponent<AudioSource>().clip = ending;
 					GetComponent<AudioSource>().volume = UISettings.volumeFX;
 					GetComponent<AudioSource>().Play();	

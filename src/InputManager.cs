@@ -42,7 +42,7 @@ public class InputManager : MonoBehaviour {
   {
        padSet = false;
        gamePadName = "";
-       string[] joyS = Input.GetJoystickNames();
+       string[] joystickNames = Input.GetJoystickNames();
        if (Application.platform == RuntimePlatform.OSXEditor)
        {
            SetPS3Pad();
@@ -67,18 +67,18 @@ public class InputManager : MonoBehaviour {
        }
 
       // example Connected Controller: MOCUTE-050_1BF3_300B
-      if (joyS.Length > 0)
+      if (joystickNames.Length > 0)
       {
-          Debug.Log("Connected Controller: " + joyS[0]);
-          if (joyS[0].Contains("PLAYSTATION"))
+          Debug.Log("Connected Controller: " + joystickNames[0]);
+          if (joystickNames[0].Contains("PLAYSTATION"))
           {
               SetPS3Pad();
           }
-          if (joyS[0].Contains("XBOX"))
+          if (joystickNames[0].Contains("XBOX"))
           {
               SetXBoxPad();
           }
-          if (joyS[0].Contains("Samsung"))
+          if (joystickNames[0].Contains("Samsung"))
           {
               SetSamsungPAD();
           }

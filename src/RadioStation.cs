@@ -348,7 +348,7 @@ public class RadioStation : MonoBehaviour {
 	/// <summary>
 	/// Compares whole list lines, not just song names.
 	/// </summary>
-	bool played(string songnumber) {
+	bool played(string line) {
 		bool isplayed = false;
 		
 		if ( playedSongs == null ) {
@@ -356,7 +356,7 @@ public class RadioStation : MonoBehaviour {
 		}
 		
 		for (int i = 0; i < playedSongs.Count; i++) {
-			if(playedSongs[i] == songnumber) {
+			if(playedSongs[i] == line) {
 				isplayed = true;
 			}
 		}

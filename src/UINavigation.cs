@@ -79,7 +79,7 @@ public class UINavigation : MonoBehaviour
                     var pixels = texture.GetPixels(0);
                     Destroy(texture);
 
-                    var differs = true;
+                    var unchanged = true;
 
                     if (pixels.Length == prevPixels.Length)
                     {
@@ -87,17 +87,17 @@ public class UINavigation : MonoBehaviour
                         {
                             if (pixels[i] != prevPixels[i])
                             {
-                                differs = false;
+                                unchanged = false;
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        differs = false;
+                        unchanged = false;
                     }
 
-                    if (differs)
+                    if (unchanged)
                     {
                         OnDemandRendering.renderFrameInterval = 10;
                     }
