@@ -296,15 +296,14 @@ public class CreateTiles : MonoBehaviour {
 							ActiveArray[j][m][n] = 0;
 						}
 						if (ActiveArray [j] [m] [n] != 0) {
-							GameObject newTile = null;
-							newTile = Instantiate (Tile, new Vector3 (j * 2.15f, n + 0, m * 3.08f), Tile.transform.rotation) as GameObject;
+							GameObject newTile = Instantiate (Tile, new Vector3 (j * 2.15f, n, m * 3.08f), Tile.transform.rotation);
 							newTile.name = "tile[" + j.ToString () + "," + m.ToString () + "," + n.ToString () + "]";
 
 							newTile.SetActive (true);
 							if (ActiveArray [j] [m] [n] != -1) {
 								newTile.GetComponent<BoxCollider> ().enabled=false;
 								newTile.GetComponent<Renderer> ().enabled = false;
-								((TileController)newTile.GetComponent (typeof(TileController))).undoMoveDisappeared = ActiveArray [j] [m] [n];
+								newTile.GetComponent<TileController> ().undoMoveDisappeared = ActiveArray [j] [m] [n];
 
 							}
 
@@ -363,7 +362,7 @@ public class CreateTiles : MonoBehaviour {
 			Tables [UISettings.selectionSet].SetActive (true);
 		}
 
-		var ao = (ScreenSpaceAmbientOcclusion)GetComponent(typeof(ScreenSpaceAmbientOcclusion));
+		var ao = GetComponent<ScreenSpaceAmbientOcclusion>();
 		ao.enabled = true;
 
 		if (UISettings.fasterRender) {
@@ -494,8 +493,8 @@ public class CreateTiles : MonoBehaviour {
 					pair = GameObject.Find ("tile[" + hintx.ToString () + "," + hinty.ToString () + "," + hintz.ToString () + "]");
 					freeLeft=true;
 					freeRight=true;
-					GameObject otherRight = GameObject.Find ("tile[" + ((hintx+1)).ToString () + "," + hinty.ToString () + "," + hintz.ToString () + "]");
-					GameObject otherLeft = GameObject.Find ("tile[" + ((hintx-1)).ToString () + "," + hinty.ToString () + "," + hintz.ToString () + "]");
+					GameObject otherRight = GameObject.Find ("tile[" + (hintx+1).ToString () + "," + hinty.ToString () + "," + hintz.ToString () + "]");
+					GameObject otherLeft = GameObject.Find ("tile[" + (hintx-1).ToString () + "," + hinty.ToString () + "," + hintz.ToString () + "]");
 					if (otherRight) {
 						if (otherRight.GetComponent<MeshRenderer>().enabled){
 							freeRight=false;
@@ -554,8 +553,8 @@ public class CreateTiles : MonoBehaviour {
 							pair = GameObject.Find ("tile[" + hintx.ToString () + "," + hinty.ToString () + "," + hintz.ToString () + "]");
 							freeLeft=true;
 							freeRight=true;
-							GameObject otherRight = GameObject.Find ("tile[" + ((hintx+1)).ToString () + "," + hinty.ToString () + "," + hintz.ToString () + "]");
-							GameObject otherLeft = GameObject.Find ("tile[" + ((hintx-1)).ToString () + "," + hinty.ToString () + "," + hintz.ToString () + "]");
+							GameObject otherRight = GameObject.Find ("tile[" + (hintx+1).ToString () + "," + hinty.ToString () + "," + hintz.ToString () + "]");
+							GameObject otherLeft = GameObject.Find ("tile[" + (hintx-1).ToString () + "," + hinty.ToString () + "," + hintz.ToString () + "]");
 							if (otherRight) {
 								if (otherRight.GetComponent<MeshRenderer>().enabled){
 									freeRight=false;
@@ -737,7 +736,7 @@ public class CreateTiles : MonoBehaviour {
 
 	public virtual void ShuffleTiles() {
 		int limit=0;
-		object[] tiles=new object[maxfloors];
+		int[] tiles=new int[maxfloors];
 		int j = 0;
 		int m = 0;
 		for (int n = 0; n < maxfloors; ++n) {
@@ -748,7 +747,7 @@ public class CreateTiles : MonoBehaviour {
 				for (m = 0; m < 10; ++m) {
 					if (ActiveArray[j][m][n] == -1) {
 						limit++;
-						tiles[n]=(int)tiles[n]+1;
+						tiles[n]=tiles[n]+1;
 						NumsArray[j][m][n] = 0;
 					}
 				}
@@ -757,7 +756,7 @@ public class CreateTiles : MonoBehaviour {
 		int z = 0, zz = 0, zzz = 0;
 
 		int[] tilesArray = new int[1+48];
-		object[] tilesArray2=new object[1+48];
+		int[] tilesArray2=new int[1+48];
 		for (int t=0; t<48+1;t++){
 			tilesArray[t]=0;
 			tilesArray2[t]=0;
@@ -773,7 +772,7 @@ public class CreateTiles : MonoBehaviour {
 			}
 			while (overflowcounter < 99 && !overflow) {
 				for (int t=0; t<48+1;t++){
-					tilesArray[t]=(int)tilesArray2[t];
+					tilesArray[t]=tilesArray2[t];
 					
 				}
 				for (j = 0; j < 20; ++j) {
@@ -783,8 +782,7 @@ public class CreateTiles : MonoBehaviour {
 				}
 				overflow=true;
 				overflowcounter++;
-				int lim= (int)tiles[n]/2;
-				lim=(int)Mathf.Floor(lim);
+				int lim= tiles[n]/2;
 				for (int i = 0; i < lim; ++i) {
 					z = UnityEngine.Random.Range(0, 20);
 					zz = UnityEngine.Random.Range(0, 10);
@@ -856,18 +854,14 @@ public class CreateTiles : MonoBehaviour {
 							} 
 						}
 						tilego=false;
-						int meh=(int)tiles[n];
-						meh=(int) (Mathf.Floor(meh/2)-1);
-						if (i<meh && zz==currentzz ){ 
+						if (i<lim-1 && zz==currentzz ){ 
 							if (z>0 && z-1==currentz ||z<19 && z+1==currentz ){
 								tilego=true;
 							}
 						}
 						zzz++;
 					}
-					int meh2=(int)tiles[n];
-					meh2=(int) (Mathf.Floor(meh2/2)-1);
-					if (i==meh2 && zz==currentzz ){ 
+					if (i==lim-1 && zz==currentzz ){ 
 						if (z>0 && z-1==currentz ||z<19 && z+1==currentz ){
 							overflow=false;
 						}
@@ -1006,8 +1000,7 @@ public class CreateTiles : MonoBehaviour {
 						ActiveArray[j][m][n] = 0;
 					}
 					if (ActiveArray[j][m][n] == -1) {
-						GameObject newTile = null;
-						newTile = Instantiate(Tile, new Vector3(j * 2.15f, n+0, m * 3.08f), Tile.transform.rotation) as GameObject;
+						GameObject newTile = Instantiate(Tile, new Vector3(j * 2.15f, n, m * 3.08f), Tile.transform.rotation);
 						newTile.name = "tile[" + j.ToString() + "," + m.ToString() + "," + n.ToString() + "]";
 						newTile.SetActive(true);
 
@@ -1142,7 +1135,7 @@ public class CreateTiles : MonoBehaviour {
 	public virtual void calculateScore(){
 		Debug.Log ("TilesToScore "+UISettings.tilesToScore.ToString());
 		//tiles/seg*10000*(1+tiles/800)
-		UISettings.score= (int)System.Math.Round((float)(UISettings.tilesToScore / UINavigation.timer * 10000f * (1+UISettings.tilesToScore/800f)),0);
+		UISettings.score= (int)System.Math.Round(UISettings.tilesToScore / UINavigation.timer * 10000f * (1+UISettings.tilesToScore/800f),0);
 		Debug.Log ("UINavigation.timer " +UINavigation.timer.ToString());
 		Debug.Log ("UISettings.score " +UISettings.score.ToString());
 	}

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: Component, Behaviour, MonoBehaviour and the Transform hierarchy.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -14,7 +13,6 @@ namespace UnityEngine
         public override string name { get => go?.name; set { if (go != null) go.name = value; } }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     }
