@@ -96,8 +96,8 @@ public class InputManager : MonoBehaviour {
             if (!padSet) { return 0f; }
 			if (axisName == "LX") { return Input.GetAxis(leftStickX);}
 			if (axisName == "LY") { return -Input.GetAxis(leftStickY);}
-			if (axisName == "RX") { return Input.GetAxis(rightStickX);;}
-			if (axisName == "RY") { return -Input.GetAxis(rightStickY);;}
+			if (axisName == "RX") { return Input.GetAxis(rightStickX);}
+			if (axisName == "RY") { return -Input.GetAxis(rightStickY);}
 			if (axisName == "LT") { return Input.GetAxis(leftTrigger);}
 			if (axisName == "RT") { return Input.GetAxis(rightTrigger);}
 			return 0f;

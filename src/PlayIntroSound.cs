@@ -51,7 +51,7 @@ public class PlayIntroSound : MonoBehaviour
         mayorversion = "21";
         allchecks = false;
         StartCoroutine(InitializeGame());
-        this.InitInterface();
+        InitInterface();
         if (appStore == AppStore.MacAppStore || appStore == AppStore.iOSAppStore || appStore == AppStore.Amazon || appStore == AppStore.WindowsStore)
         {
             iapCheckout.enabled = true;
@@ -73,13 +73,13 @@ public class PlayIntroSound : MonoBehaviour
         UISettings.volumeFX = PlayerPrefs.GetFloat("VolumeFX", 1.0f);
         UISettings.volumeBG = PlayerPrefs.GetFloat("VolumeBG", 0.5f);
         UISettings.selectionLevel = PlayerPrefs.GetInt("Level", 0);
-        UISettings.showInstructions = ((PlayerPrefs.GetInt("ShowInstructions", 1)==1)? true : false);
-        UISettings.relaxMode = ((PlayerPrefs.GetInt("RelaxMode", 0)==1)? true : false);
+        UISettings.showInstructions = PlayerPrefs.GetInt("ShowInstructions", 1) == 1;
+        UISettings.relaxMode = PlayerPrefs.GetInt("RelaxMode", 0) == 1;
         UISettings.username = PlayerPrefs.GetString("Username", "");
-        UISettings.fasterRender = ((PlayerPrefs.GetInt("FasterRender", 0)==1)? true : false);
-        UISettings.showTable = ((PlayerPrefs.GetInt("ShowTable", 1) == 1 ) ? true : false);
+        UISettings.fasterRender = PlayerPrefs.GetInt("FasterRender", 0) == 1;
+        UISettings.showTable = PlayerPrefs.GetInt("ShowTable", 1) == 1;
 
-        UISettings.initialAnimation = ((PlayerPrefs.GetInt("Animate", 1) == 1) ? true : false);
+        UISettings.initialAnimation = PlayerPrefs.GetInt("Animate", 1) == 1;
         UISettings.selectionSet = PlayerPrefs.GetInt("TileSet", 2);
         Analytiks.runs = PlayerPrefs.GetInt("Runs", 0);
         Analytiks.runs++;
@@ -88,7 +88,7 @@ public class PlayIntroSound : MonoBehaviour
         int defl = 0;
         SystemLanguage idioma = Application.systemLanguage;
         string langact = idioma.ToString();
-        for (int k = 0; k < 12 ; k++) {
+        for (int k = 0; k < LanguageManager.langNames.Length; k++) {
             if (LanguageManager.langNames[k] == langact) {
                 defl = k;
                 }
@@ -174,28 +174,23 @@ public class PlayIntroSound : MonoBehaviour
             CreateTiles.match = false;
             CreateTiles.NumsArray = new int[20][][];
             CreateTiles.ActiveArray = new int[20][][];
-            i = 0;
             for (i = 0; i < 20; i++)
             {
                 CreateTiles.ActiveArray[i] = new int[10][];
                 CreateTiles.NumsArray[i] = new int[10][];
-                j = 0;
                 for (j = 0; j < 10; j++)
                 {
-                    CreateTiles.ActiveArray[i][j] = new int[12];
-                    CreateTiles.NumsArray[i][j] = new int[12];
+                    CreateTiles.ActiveArray[i][j] = new int[CreateTiles.maxfloors];
+                    CreateTiles.NumsArray[i][j] = new int[CreateTiles.maxfloors];
                 }
             }
             string[] words = xGame1.Split(',');
             string[] acwords = xGame2.Split(',');
             int t = 0;
-            k = 0;
-            for (k = 0; k < 12; k++)
+            for (k = 0; k < CreateTiles.maxfloors; k++)
             {
-                i = 0;
                 for (i = 0; i < 20; i++)
                 {
-                    j = 0;
                     for (j = 0; j < 10; j++)
                     {
                         CreateTiles.NumsArray[i][j][k] = int.Parse(words[t]);

@@ -44,7 +44,6 @@ public class RandomCamera : MonoBehaviour
 			markers[i] = myPoint.transform;
         }
 
-        GetPathLength();
         _speed = speed / GetPathLength();
 		_target.position = quabetixLogo.position;
 

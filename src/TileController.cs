@@ -152,14 +152,6 @@ public class TileController : MonoBehaviour {
 		}
 		
 		gameObject.GetComponent<Renderer>().enabled = false;
-
-		undoMoveDisappeared = CreateTiles.undoMove;
-
-		gameObject.GetComponent<Renderer>().enabled = false;
-
-		undoMoveDisappeared = CreateTiles.undoMove;
-
-
 	}
 
 	

@@ -16,12 +16,12 @@ public class ToggleProcessors : MonoBehaviour
            if(paypalFlag)
            {
                gameObject.GetComponent<Toggle>().isOn = true;
-               gameObject.GetComponentInChildren<Text>().color = Color.black;;
+               gameObject.GetComponentInChildren<Text>().color = Color.black;
            }
            else
            {
                gameObject.GetComponent<Toggle>().isOn = false;
-               gameObject.GetComponentInChildren<Text>().color = Color.white; ;
+               gameObject.GetComponentInChildren<Text>().color = Color.white;
            }
        }
     }

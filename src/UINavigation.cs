@@ -243,11 +243,11 @@ public class UINavigation : MonoBehaviour
         PlayerPrefs.SetFloat("VolumeBG", UISettings.volumeBG);
         PlayerPrefs.SetInt("Level", UISettings.selectionLevel);
         PlayerPrefs.SetInt("TileSet", UISettings.selectionSet);
-        PlayerPrefs.SetInt("ShowTable", UISettings.showTable==true?1:0);
-        PlayerPrefs.SetInt("ShowInstructions", UISettings.showInstructions==true?1:0);    
-        PlayerPrefs.SetInt("RelaxMode", UISettings.relaxMode==true? 1 : 0);
-        PlayerPrefs.SetInt("FasterRender", UISettings.fasterRender==true? 1 : 0);
-        PlayerPrefs.SetInt("Animate", UISettings.initialAnimation==true? 1 : 0);
+        PlayerPrefs.SetInt("ShowTable", UISettings.showTable ? 1 : 0);
+        PlayerPrefs.SetInt("ShowInstructions", UISettings.showInstructions ? 1 : 0);    
+        PlayerPrefs.SetInt("RelaxMode", UISettings.relaxMode ? 1 : 0);
+        PlayerPrefs.SetInt("FasterRender", UISettings.fasterRender ? 1 : 0);
+        PlayerPrefs.SetInt("Animate", UISettings.initialAnimation ? 1 : 0);
         PlayerPrefs.SetInt("Language", UISettings.defaultLanguage);
         PlayerPrefs.SetString("LangVersions", UISettings.langsVersions);
         PlayerPrefs.SetString("Username", UISettings.username);

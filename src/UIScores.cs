@@ -292,15 +292,14 @@ public class UIScores : MonoBehaviour
             if (linecount > 0)
             {
                 words = lines[linecount - 1].Split(" "[0]);
-                var size = words.Length - 1;
-                lastscore = int.Parse(words[size]);
+                lastscore = int.Parse(words[words.Length - 1]);
             }
 
             // get score minus 1
             if (lines.Length>9 && !string.IsNullOrEmpty(lines[9]))
             {
-                var size2 = lines[9].Split(" "[0]);
-                secondscore = int.Parse(size2[lines[9].Split(" "[0]).Length - 1]);
+                var tenthWords = lines[9].Split(" "[0]);
+                secondscore = int.Parse(tenthWords[tenthWords.Length - 1]);
             }
 
             // viene como texto en lines[cada linea]
