@@ -178,7 +178,6 @@ namespace UnityEngine
         public static int Min(int a, int b) => Math.Min(a, b);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
-        public static float Floor(float f) => (float)Math.Floor(f);
         public static float Round(float f) => (float)Math.Round(f);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
